@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 
-using ipsminstall;
 using ScanUtilityLauncher.Constants;
 
 

@@ -101,11 +101,10 @@ namespace ScanUtilityLauncher.Models
 
                             for (var i = 0; i < puiListSize; i++)
                             {
-                                var step = i * 4;
-                                // The native list is read as an array of 4-byte pointers, each to
-                                // an ANSI device name; the stride of 4 and the int cast fit only a
-                                // 32-bit process. Example: entry 2 is read at offset 2 * 4 = 8.
-                                string deviceName = Marshal.PtrToStringAnsi(new IntPtr((int)Marshal.PtrToStructure(phDeviceList + step, typeof(int))));
+                                // The native list is an array of pointers, each to an ANSI
+                                // device name; entries are pointer-sized, 4 bytes in a 32-bit
+                                // process and 8 in a 64-bit one.
+                                string deviceName = Marshal.PtrToStringAnsi(Marshal.ReadIntPtr(phDeviceList, i * IntPtr.Size));
                                 DeviceInfo item = null;
 
                                 // Each device is tried against the IJ module first; the EP module

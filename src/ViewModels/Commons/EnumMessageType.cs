@@ -1,0 +1,11 @@
+namespace ScanUtilityLauncher.ViewModels.Commons
+{
+    /// <summary>
+    /// Kinds of message that the message window shows.
+    /// </summary>
+    public enum EnumMessageType
+    {
+        Error,
+        Information,
+    }
+}
