@@ -55,9 +55,9 @@ namespace ScanUtilityLauncher.Tests
         /// </summary>
         public void AddDevice(bool ij, string key, string name, params string[] lldLines)
         {
-            string folder = ij ? IJ_FOLDER : EP_FOLDER;
-            Directory.CreateDirectory(folder.Replace('\\', '/'));
-            File.Copy(Path.Combine(StubDirectory, "UIC.dll"), Path.Combine(folder.Replace('\\', '/'), "UIC.dll"), true);
+            string folder = (ij ? IJ_FOLDER : EP_FOLDER).Replace('\\', '/');
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(StubDirectory, "UIC.dll"), Path.Combine(folder, "UIC.dll"), true);
             File.WriteAllText(key + ".ui", string.Empty);
             File.WriteAllLines(key + ".lld", lldLines);
             File.AppendAllText("devices.txt", name + "\n");
