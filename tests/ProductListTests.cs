@@ -127,7 +127,9 @@ namespace ScanUtilityLauncher.Tests
                     Trace.Listeners.Remove(listener);
                 }
 
-                Assert.Contains("MainWindowViewModel.WritePEDevTYPInfo, ", listener.Text.ToString());
+                // The logger names the caller from a Windows source path; built here that name is
+                // the checkout's path, so only the member name and the values are checked.
+                Assert.Contains(".WritePEDevTYPInfo, ", listener.Text.ToString());
                 Assert.Contains("] DeviceName=Scanner B, DeviceType=4620, Soho=5101, Lfp=5500, LLDYear=2024, WebManual=5050, "
                     + "ManualInstall=4730, WebManualDev=devname, WebManualTyp=mantype", listener.Text.ToString());
             }
