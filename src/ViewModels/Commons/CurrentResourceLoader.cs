@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Resources;
 using System.Threading;
 using Microsoft.Win32;
@@ -35,10 +36,14 @@ namespace ScanUtilityLauncher.ViewModels.Commons
         public static List<string> GetSupportCultures()
         {
             var cultures = new List<string> { NEUTRAL_LANGUAGE };
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
             foreach (var culture in CultureInfo.GetCultures(CultureTypes.SpecificCultures))
             {
-                // Only the culture's own satellite counts, not a parent's strings.
-                if (culture.Name != NEUTRAL_LANGUAGE && resourceManager.GetResourceSet(culture, true, false) != null)
+                // Only the culture's own satellite counts, not a parent's strings. Satellites load
+                // from culture-named folders under the program's base folder; a culture without
+                // one is not probed, as a failed satellite load is slow.
+                if (culture.Name != NEUTRAL_LANGUAGE && Directory.Exists(Path.Combine(folder, culture.Name))
+                    && resourceManager.GetResourceSet(culture, true, false) != null)
                 {
                     cultures.Add(culture.Name);
                 }
