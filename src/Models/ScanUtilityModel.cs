@@ -161,6 +161,7 @@ namespace ScanUtilityLauncher.Models
                                                 if (ManualRegKey != null)
                                                 {
                                                     item.ManualInstall = 4730;
+                                                    ManualRegKey.Close();
                                                 }
                                                 else
                                                 {
@@ -691,6 +692,7 @@ namespace ScanUtilityLauncher.Models
                                 // matches takes priority over a subkey that has the same name as
                                 // the device.
                                 regKeyName = key;
+                                devKey.Close();
                                 break;
                             }
                             devKey.Close();
@@ -786,6 +788,7 @@ namespace ScanUtilityLauncher.Models
                             if (!string.IsNullOrEmpty(prodName) && prodName == regKeyName)
                             {
                                 regKeyName = key;
+                                devKey.Close();
                                 break;
                             }
                             devKey.Close();
@@ -872,6 +875,7 @@ namespace ScanUtilityLauncher.Models
                             if (!string.IsNullOrEmpty(prodName) && prodName == regKeyName)
                             {
                                 regKeyName = key;
+                                devKey.Close();
                                 break;
                             }
                             devKey.Close();

@@ -63,6 +63,9 @@ namespace ScanUtilityLauncher.Views
             }
             else
             {
+                // The error message outlives this dialog: this dialog's owner owns it, so it is
+                // hidden on OK and closed with that owner instead of keeping the application open.
+                this._messageWindow.Owner = this.Owner;
                 this.Close();
             }
         }
