@@ -28,17 +28,17 @@ namespace ScanUtilityLauncher.Models
         {
             new ALMInfo
             {
-                countId=1001,
+                countId=UicDefinitions.ALMDefinitions.SULA_BOOT,
                 count=0
             },
             new ALMInfo
             {
-                countId=1002,
+                countId=UicDefinitions.ALMDefinitions.SULA_HELP,
                 count=0
             },
             new ALMInfo
             {
-                countId=1003,
+                countId=UicDefinitions.ALMDefinitions.SULA_LANG_CHANGE,
                 count=0
             }
         };
@@ -147,11 +147,11 @@ namespace ScanUtilityLauncher.Models
                                             item.LLDYear = activeUICLoad.GetValue((int)ScanUtility_SfpSpecifiedLLD.SSL_LLD_YEAR);
 
                                             item.WebManual = activeUICLoad.GetValue((int)ScanUtility_SfpSpecifiedLLD.SSL_MANUAL_RELEASE_NUMBER);
-                                            // A manual release number of 5050 counts as installed
+                                            // A device with web manual support counts as installed
                                             // without checking the registry.
-                                            if (item.WebManual == 5050)
+                                            if (item.WebManual == UicDefinitions.SU_WEBMANUAL_SUPPORT)
                                             {
-                                                item.ManualInstall = 4730;
+                                                item.ManualInstall = UicDefinitions.SU_MANUAL_INSTALLED;
                                             }
                                             else
                                             {
@@ -160,12 +160,12 @@ namespace ScanUtilityLauncher.Models
                                                 var ManualRegKey = Registry.LocalMachine.OpenSubKey(manualPath, false);
                                                 if (ManualRegKey != null)
                                                 {
-                                                    item.ManualInstall = 4730;
+                                                    item.ManualInstall = UicDefinitions.SU_MANUAL_INSTALLED;
                                                     ManualRegKey.Close();
                                                 }
                                                 else
                                                 {
-                                                    item.ManualInstall = 4731;
+                                                    item.ManualInstall = UicDefinitions.SU_MANUAL_NOT_INSTALLED;
                                                 }
                                             }
 

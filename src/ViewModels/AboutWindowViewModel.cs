@@ -80,8 +80,8 @@ namespace ScanUtilityLauncher.ViewModels
                 string version = "2.0.3.7";
                 // Each suffix is empty when its application is not installed or has no product
                 // version, so the text keeps only what was found.
-                version += this.GetSUVersionString(4620);
-                version += this.GetSUVersionString(4622);
+                version += this.GetSUVersionString(UicDefinitions.SU_DEVICE_TYPE_MFP);
+                version += this.GetSUVersionString(UicDefinitions.SU_DEVICE_TYPE_EP_MFP);
                 about = string.Format(CurrentResourceLoader.GetString("IDS_STRINGID_ABOUT"), SUL_PRODUCTNAME, "2012-2024", version);
             }
             catch (Exception ex)
@@ -332,9 +332,9 @@ namespace ScanUtilityLauncher.ViewModels
                 try
                 {
                     string productName = IJSU_PRODUCTNAME;
-                    // Device type 4622 uses the second product name; any other type uses the
+                    // The EP device type uses the second product name; any other type uses the
                     // first.
-                    if (4622 == deviceType) {
+                    if (UicDefinitions.SU_DEVICE_TYPE_EP_MFP == deviceType) {
                         productName = EPSU_PRODUCTNAME;
                     }
                     string ver = FileVersionInfo.GetVersionInfo(filePath).ProductVersion;

@@ -208,7 +208,7 @@ namespace ScanUtilityLauncher.Views
             int currentDevType = (viewModel.DeviceComboBox as ComboBoxControlViewModel<DeviceComboBoxItem>).CurrentValue.DeviceType;
             // A selected item is assumed; a null CurrentValue would throw here. Device type values
             // are compared as given.
-            if ((4620).Equals(currentDevType) || (4621).Equals(currentDevType))
+            if (UicDefinitions.SU_DEVICE_TYPE_MFP.Equals(currentDevType) || UicDefinitions.SU_DEVICE_TYPE_SFS.Equals(currentDevType))
             {
                 viewModel.WritePEDevTYPInfo();
             }
