@@ -15,9 +15,7 @@ namespace ScanUtilityLauncher.Localization
 
         public LocalizationInfo()
         {
-            string selectedLanguage = string.Empty;
-            
-            selectedLanguage = CurrentResourceLoader.GetUILanguage();
+            string selectedLanguage = CurrentResourceLoader.GetUILanguage();
             
             // If Arabic flow changes to RTL
             if (selectedLanguage == "ar-SA")

@@ -183,7 +183,7 @@ namespace ScanUtilityLauncher.Models
                                                         // visibility values show the button. A duplicate
                                                         // controlId makes Add throw, and that throw ends the
                                                         // whole enumeration as Internal.
-                                                        item.ButtonInfo.Add(button.controlId, (button.visible == (int)ScanUtility_BUTTON_VISIBLE.INVISIBLE) ? false : true);
+                                                        item.ButtonInfo.Add(button.controlId, button.visible != (int)ScanUtility_BUTTON_VISIBLE.INVISIBLE);
                                                     }
                                                 }
                                             }
@@ -294,8 +294,7 @@ namespace ScanUtilityLauncher.Models
         public string GetStoredDevice()
         {
             string name = string.Empty;
-            string subPath = string.Empty;
-            subPath = SUL_PREFERENCES_DIR;
+            string subPath = SUL_PREFERENCES_DIR;
 
             var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
@@ -347,10 +346,10 @@ namespace ScanUtilityLauncher.Models
                             var type = new byte[4];
                             f.Read(type, 0, type.Length);
                             f.Read(size, 0, size.Length);
-                            int Size = BitConverter.ToInt32(size, 0);
+                            int chunkSize = BitConverter.ToInt32(size, 0);
                             int TagFlg = BitConverter.ToInt32(type, 0);
-                            var chunk = new byte[Size];
-                            f.Read(chunk, 0, Size);
+                            var chunk = new byte[chunkSize];
+                            f.Read(chunk, 0, chunkSize);
 
                             if (TagFlg == SUL_TAG_STR_DEVICE)
                             {
@@ -379,7 +378,7 @@ namespace ScanUtilityLauncher.Models
         /// <returns>既に起動しているかどうか</returns>
         public bool CheckMutex()
         {
-            var isSuceced = true;
+            var isSucceeded = true;
             Mutex mutexA = null;
             Mutex mutexB = null;
             var isLockA = false;     //Mutex.WaitOneで取得したかどうか
@@ -395,13 +394,13 @@ namespace ScanUtilityLauncher.Models
                 // Failing to get either mutex is enough to report a failed check.
                 if (!isLockA || !isLockB)
                 {
-                    isSuceced = false;
+                    isSucceeded = false;
                 }
             }
             catch (Exception ex)
             {
                 Logger.WriteError(ex);
-                isSuceced = false;
+                isSucceeded = false;
             }
             finally
             {
@@ -423,7 +422,7 @@ namespace ScanUtilityLauncher.Models
                 }
             }
 
-            return isSuceced;
+            return isSucceeded;
         }
 
         public void OnClosed(string deviceName)
@@ -458,31 +457,31 @@ namespace ScanUtilityLauncher.Models
                     var targetPath = Constants.Registries.GetAppFilePath(dcbItem.DeviceType);
                     var suVer = FileVersionInfo.GetVersionInfo(targetPath).ProductVersion;
                     int Last = suVer.LastIndexOf('.');
-                    string version = FileVersionInfo.GetVersionInfo(targetPath).ProductVersion.Substring(0, Last).Replace(".", ",");
+                    string version = suVer.Substring(0, Last).Replace(".", ",");
 
                     // ネットワークスキャンは名前が異なるため分割
                     var deviceName = Regex.Replace(dcbItem.DisplayName, @"_network", "", RegexOptions.IgnoreCase);
 
                     // Passing bUseALM makes UICLoad also resolve the ALM entry points, which
                     // InitializeALM and SetSULAALMCount below need.
-                    using (var UICLoad = new UICLoad(ProgramPath, SUL_DLLNAME_UIC, bUseALM))
+                    using (var uicLoad = new UICLoad(ProgramPath, SUL_DLLNAME_UIC, bUseALM))
                     {
-                        if (!UICLoad.Initialize())
+                        if (!uicLoad.Initialize())
                         {
                             throw new Exception("UIC_Initialize() False");
                         }
 
-                        if (!UICLoad.SetDeviceInformation(dcbItem.LLDCaddisFilePath, dcbItem.UICaddisFilePath))
+                        if (!uicLoad.SetDeviceInformation(dcbItem.LLDCaddisFilePath, dcbItem.UICaddisFilePath))
                         {
                             throw new Exception("UIC_SetDeviceInformation() False");
                         }
 
-                        if (!UICLoad.InitializeALM(deviceName, m_appName, m_appName.Length, version))
+                        if (!uicLoad.InitializeALM(deviceName, m_appName, m_appName.Length, version))
                         {
                             throw new Exception("UIC_InitializeALM() False");
                         }
 
-                        if (!UICLoad.SetSULAALMCount(m_ALMDatas, m_ALMDatas.Length))
+                        if (!uicLoad.SetSULAALMCount(m_ALMDatas, m_ALMDatas.Length))
                         {
                             throw new Exception("UIC_SetSULAALMCount() False");
                         }
@@ -593,8 +592,7 @@ namespace ScanUtilityLauncher.Models
                 return;
             }
 
-            string subPath = string.Empty;
-            subPath = SUL_PREFERENCES_DIR;
+            string subPath = SUL_PREFERENCES_DIR;
 
             var filePath =
           Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +
@@ -608,7 +606,7 @@ namespace ScanUtilityLauncher.Models
                       new XAttribute(SUL_UICOM_ATTRIBUTE_NAME, deviceName)));
 
                 new XDocument(SUL_UICOM_DECLARATION,
-                  DeviceNameElement)?.Save(filePath);
+                  DeviceNameElement).Save(filePath);
             }
             catch (Exception ex)
             {
@@ -1191,7 +1189,7 @@ namespace ScanUtilityLauncher.Models
                 string errorCode = Marshal.GetLastWin32Error().ToString();
                 if (IntPtr.Zero.Equals(methodAddress))
                 {
-                    throw new System.EntryPointNotFoundException(errorCode);
+                    throw new EntryPointNotFoundException(errorCode);
                 }
 
                 return Marshal.GetDelegateForFunctionPointer(methodAddress, typeof(T)) as T;
@@ -1314,7 +1312,7 @@ namespace ScanUtilityLauncher.Models
                 }
                 else if (IJ_SU_PROGRAMFILES_DIR.Equals(programPath))
                 {
-                    var targetPath = Constants.Registries.GetAppFilePath(((int)SFP_TYPE_ID.SFP_TYPE_IJ_STD));
+                    var targetPath = Constants.Registries.GetAppFilePath((int)SFP_TYPE_ID.SFP_TYPE_IJ_STD);
                     if (File.Exists(targetPath))
                     {
                         string suVerSplit = FileVersionInfo.GetVersionInfo(targetPath).ProductVersion;
@@ -1373,7 +1371,7 @@ namespace ScanUtilityLauncher.Models
 
             private delegate sbyte Initialize_Delegate(ref IntPtr handle);
             private delegate sbyte Terminate_Delegate(ref IntPtr handle);
-            private delegate sbyte GetFunctionButtonCount_Delegate(IntPtr pszDeviceList, ref UInt32 kuiListSize);
+            private delegate sbyte GetFunctionButtonCount_Delegate(IntPtr handle, ref UInt32 kuiListSize);
             private delegate sbyte GetFunctionButton_Delegate(IntPtr handle, [In, Out] ButtonInfo[] buttonInfo, ref UInt32 buttonInfoSize);
             private delegate int GetValue_Delegate(IntPtr handle, int value);
             private delegate IntPtr GetString_Delegate(IntPtr handle, int value);
