@@ -11,7 +11,7 @@ namespace ScanUtilityLauncher
 
     public partial class App : System.Windows.Application
     {
-        #region Valiables
+        #region Variables
 
         /// <summary>
         /// native method
@@ -37,7 +37,7 @@ namespace ScanUtilityLauncher
         #endregion
 
         /// <summary>
-        /// Constor
+        /// Constructor
         /// </summary>
         public App()
         {
@@ -54,12 +54,12 @@ namespace ScanUtilityLauncher
         public static void Main(string[] args)
         {
             // checked multiple launch
-            const string mutexName = "SUL_MultipleLaunchPrevention";
+            const string semaphoreName = "SUL_MultipleLaunchPrevention";
             var createdNew = true;
 
             // Uses a named semaphore with count 1 as a machine-wide single-instance lock;
             // createdNew is false when another process already created it under this name.
-            using (new Semaphore(1, 1, mutexName, out createdNew))
+            using (new Semaphore(1, 1, semaphoreName, out createdNew))
             {
                 // if greater than 2, show own priviuos window and exit myself
                 if (!createdNew)

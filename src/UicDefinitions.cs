@@ -1,10 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Interop;
-
-using ScanUtilityLauncher.Constants;
-
-
 namespace ScanUtilityLauncher
 {
     namespace Constants

@@ -21,7 +21,7 @@ namespace ScanUtilityLauncher.Views
 
         private readonly int MF_BYPOSITION = 0x400;
         private readonly int MF_SEPARATOR = 0x800;
-        private readonly IntPtr ITEMONEID = new IntPtr(1000);
+        private readonly IntPtr ABOUT_MENU_ITEM_ID = new IntPtr(1000);
         private readonly int WM_SYSCOMMAND = 0x0112;
         #endregion
 
@@ -117,8 +117,8 @@ namespace ScanUtilityLauncher.Views
                 IntPtr hMenu = NativeMethods.GetSystemMenu(hwnd, false);
                 // Position -1 with MF_BYPOSITION appends at the end of the system menu: first a
                 // separator, then the about item with ID 1000.
-                NativeMethods.InsertMenu(hMenu, -1, MF_BYPOSITION | MF_SEPARATOR, new IntPtr(0), string.Empty);
-                NativeMethods.InsertMenu(hMenu, -1, MF_BYPOSITION, ITEMONEID, aboutDialogMenu);
+                NativeMethods.InsertMenu(hMenu, -1, MF_BYPOSITION | MF_SEPARATOR, IntPtr.Zero, string.Empty);
+                NativeMethods.InsertMenu(hMenu, -1, MF_BYPOSITION, ABOUT_MENU_ITEM_ID, aboutDialogMenu);
                 // The hook is what routes the WM_SYSCOMMAND for the new menu item to WndProc.
                 source.AddHook(new HwndSourceHook(WndProc));
             }
@@ -136,7 +136,7 @@ namespace ScanUtilityLauncher.Views
                 {
                     // Only the added about item is handled; all other system commands leave
                     // handled false and go through default processing.
-                    if (wparam == ITEMONEID)
+                    if (wparam == ABOUT_MENU_ITEM_ID)
                     {
                         //AboutWindow.
                         var dialogContents = new AboutWindow()

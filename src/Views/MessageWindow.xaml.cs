@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using ScanUtilityLauncher.Constants;
 using ScanUtilityLauncher.ViewModels;
 
 namespace ScanUtilityLauncher.Views
